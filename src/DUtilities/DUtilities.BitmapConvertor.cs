@@ -53,16 +53,17 @@ namespace DUtilities
 			int realHeight = Hold;
 			int realWidth = Wold;
 			
-			// The saved bitmap is one pixel smaller in each direction and is never filled with the
-			// loaded pixels.
-			realHeight -= 1;
-			realWidth -= 1;
-
-		
-			Bitmap inBitmap = new Bitmap(this.oldFileName);
-			Bitmap outBitmap = new Bitmap(realWidth, realHeight);
-		
-			outBitmap.Save(newFileName);
+			using (Bitmap outBitmap = new Bitmap(realWidth, realHeight))
+			{
+				for(int h = 0; h < realHeight; h++)
+				{
+					for(int w = 0; w < realWidth; w++)
+					{
+						outBitmap.SetPixel(w,h,this.getOldPixel(w,h));
+					}
+				}
+				outBitmap.Save(newFileName);
+			}
 		}
 	
 	}

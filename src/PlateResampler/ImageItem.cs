@@ -271,9 +271,7 @@ namespace PlateResampler
 
 		private string XmlEncode(string input)
 		{
-			// Each quote becomes &quot; first, and the ampersand inside it then becomes "and" in
-			// the next Replace.
-			string output = input.Replace("\"", "&quot;").Replace("&", "and");
+			string output = input.Replace("&", "and").Replace("\"", "&quot;");
 			return output;
 		}
 
@@ -371,9 +369,7 @@ namespace PlateResampler
 
 		public static ImageItem FromWtmlNode(XmlNode node)
 		{
-			ImageItem i = new ImageItem();
-
-			return i;
+			return FromImageItemNode(node);
 		}
 
 		/// <summary>
@@ -638,8 +634,12 @@ namespace PlateResampler
                 }
 				i.ObjectName = avmTag.KeywordList;
 				i.CreditsUrl = avmTag.referenceUrl;				
-				// SizeX and SizeY are not set anywhere on this path, so they are still 0 here and
-				// the offsets depend only on the reference pixel.
+				// The offsets are measured from the middle of the picture's own pixels.
+				using (System.Drawing.Image picture = System.Drawing.Image.FromFile(filename))
+				{
+					i.SizeX = picture.Width;
+					i.SizeY = picture.Height;
+				}
 				i.OffsetX = (i.SizeX / 2.0 - i.CenterPixel.X) * i.ImageScaleX;
 				i.OffsetY =  (i.SizeY / 2.0 - i.CenterPixel.Y) * i.ImageScaleY;				
 			}

@@ -33,9 +33,10 @@ namespace PlateResampler
 			p.Classification = this.Classification;
 			p.Constellation = this.Constellation;
 			p.Dec = this.Dec;
-			// Throws NullReferenceException when ForegroundImage is null, which is the case for a
-			// place read without a ForegroundImageSet.
-			p.ForegroundImage = (ImageItem) this.ForegroundImage.Clone();
+			if (this.ForegroundImage != null)
+			{
+				p.ForegroundImage = (ImageItem) this.ForegroundImage.Clone();
+			}
 			p.Magnitude = this.Magnitude;
 			p.Opacity = this.Opacity;
 			p.RA = this.RA;
@@ -72,7 +73,6 @@ namespace PlateResampler
 			//    no further pieces of text (jupiterage- jupiter2010-2002) can be considered
 			string [] baseNames = newNames.Split(new char[] {';'}, StringSplitOptions.RemoveEmptyEntries);
             List<string> newShortNames = new List<string>(baseNames.Length);
-			int overlappingNames = 0; 
 			foreach(string baseName in baseNames)
 			{
 				string newName = baseName.Trim();
@@ -92,17 +92,6 @@ namespace PlateResampler
 								match = true;
 								break;
 							}
-							else
-							{
-								if (newName.StartsWith(shortName, StringComparison.InvariantCultureIgnoreCase))
-								{ 
-									// Counts a new name that extends an existing one, so the
-									// result array leaves no slot for it; it replaces that name in
-									// the merge below.
-									overlappingNames++;
-								}
-
-							}
 						}
 					}
 					if(!match)
@@ -111,28 +100,22 @@ namespace PlateResampler
 					}
 				}
 			}
-			// The array size assumes that each counted overlap replaces exactly one entry. If the
-			// counts disagree, slots are left null or i runs past the end.
-			string[] resultNames = new string[(this.Names == null ? 0 : this.Names.Length) + (newShortNames.Count - overlappingNames)];
+			List<string> resultNames = new List<string>();
 			{
-				int i = 0;
 				if (this.Names != null)
 				{
-					foreach(string shortName in this.Names)
-					{
-						resultNames[i++] = shortName;
-					}
+					resultNames.AddRange(this.Names);
 				}
 				foreach(string candidateName in newShortNames)
 				{
 					bool overlap = false;
 					if (resultNames != null)
 					{
-						for (int j = 0; j < resultNames.Length; j++)
+						for (int j = 0; j < resultNames.Count; j++)
 						{
-							// A candidate that extends an earlier name overwrites it in place
-							// instead of being added at the end.
-							if (resultNames[j] != null && candidateName.StartsWith(resultNames[j], StringComparison.InvariantCultureIgnoreCase))
+							// A candidate that extends an earlier name, old or new, overwrites it
+							// in place instead of being added at the end.
+							if (candidateName.StartsWith(resultNames[j], StringComparison.InvariantCultureIgnoreCase))
 							{
 								resultNames[j] = candidateName;
 								overlap = true;
@@ -142,10 +125,10 @@ namespace PlateResampler
 					}
 					if (!overlap)
 					{
-						resultNames[i++] = candidateName;
+						resultNames.Add(candidateName);
 					}
 				}
-				this.Names = resultNames;
+				this.Names = resultNames.ToArray();
 			}
 		}
 

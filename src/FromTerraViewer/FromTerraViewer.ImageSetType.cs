@@ -1,0 +1,25 @@
+namespace FromTerraViewer {
+    using System.Xml.Serialization;
+    
+    
+    /// <summary>
+    /// The order of the members sets their number values; names are what the catalogue DataSetType
+    /// attribute is parsed from.
+    /// </summary>
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    [System.SerializableAttribute()]
+    public enum ImageSetType {
+        
+        Earth,
+        
+        Planet,
+        
+        Sky,
+        
+        Panorama,
+        
+        SolarSystem,
+        
+        Sandbox,
+    }
+}
