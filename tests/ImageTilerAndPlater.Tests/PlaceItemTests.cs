@@ -82,10 +82,10 @@ namespace ImageTilerAndPlater.Tests
 		public void CloneCopiesThePlaceAndAnyImage()
 		{
 			XmlNodeList places = Places();
-			PlaceItem crab = (PlaceItem) PlaceItem.FromPlaceItemNode(places[1]).Clone();
-			Assert.Equal("Crab", crab.GetNameString());
-			Assert.Equal(22.01, crab.Dec, 9);
-			Assert.Null(crab.ForegroundImage);
+			PlaceItem quito = (PlaceItem) PlaceItem.FromPlaceItemNode(places[2]).Clone();
+			Assert.Equal("Quito", quito.GetNameString());
+			Assert.Equal(-78.5, quito.RA, 9);
+			Assert.Null(quito.ForegroundImage);
 
 			PlaceItem orion = PlaceItem.FromPlaceItemNode(places[0]);
 			PlaceItem copy = (PlaceItem) orion.Clone();
