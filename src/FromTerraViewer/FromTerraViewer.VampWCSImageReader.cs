@@ -83,17 +83,21 @@ namespace FromTerraViewer
 				this.KeywordList = string.Join(";", keywords);
 			}
 
-			this.centerX = this.Number("avm:Spatial.ReferenceValue", 0, this.centerX);
-			this.centerY = this.Number("avm:Spatial.ReferenceValue", 1, this.centerY);
-			this.referenceX = this.Number("avm:Spatial.ReferencePixel", 0, this.referenceX);
-			this.referenceY = this.Number("avm:Spatial.ReferencePixel", 1, this.referenceY);
-			this.scaleX = this.Number("avm:Spatial.Scale", 0, this.scaleX);
-			this.scaleY = this.Number("avm:Spatial.Scale", 1, this.scaleY);
-			this.rotation = this.Number("avm:Spatial.Rotation", 0, this.rotation);
-			this.CD1_1 = this.Number("avm:Spatial.CDMatrix", 0, this.CD1_1);
-			this.CD1_2 = this.Number("avm:Spatial.CDMatrix", 1, this.CD1_2);
-			this.CD2_1 = this.Number("avm:Spatial.CDMatrix", 2, this.CD2_1);
-			this.CD2_2 = this.Number("avm:Spatial.CDMatrix", 3, this.CD2_2);
+			string[] center = this.Values("avm:Spatial.ReferenceValue");
+			this.centerX = Number(center, 0, this.centerX);
+			this.centerY = Number(center, 1, this.centerY);
+			string[] reference = this.Values("avm:Spatial.ReferencePixel");
+			this.referenceX = Number(reference, 0, this.referenceX);
+			this.referenceY = Number(reference, 1, this.referenceY);
+			string[] scale = this.Values("avm:Spatial.Scale");
+			this.scaleX = Number(scale, 0, this.scaleX);
+			this.scaleY = Number(scale, 1, this.scaleY);
+			this.rotation = Number(this.Values("avm:Spatial.Rotation"), 0, this.rotation);
+			string[] cd = this.Values("avm:Spatial.CDMatrix");
+			this.CD1_1 = Number(cd, 0, this.CD1_1);
+			this.CD1_2 = Number(cd, 1, this.CD1_2);
+			this.CD2_1 = Number(cd, 2, this.CD2_1);
+			this.CD2_2 = Number(cd, 3, this.CD2_2);
 		}
 
 		/// <summary>
@@ -127,9 +131,8 @@ namespace FromTerraViewer
 			return values.Length > 0 ? values[0] : old;
 		}
 
-		private double Number(string property, int index, double old)
+		private static double Number(string[] values, int index, double old)
 		{
-			string[] values = this.Values(property);
 			return values.Length > index ? double.Parse(values[index], CultureInfo.InvariantCulture) : old;
 		}
 	}
