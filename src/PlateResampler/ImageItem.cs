@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 using System.Windows.Forms;
 using System.IO;
 using FromTerraViewer;
@@ -397,14 +398,14 @@ namespace PlateResampler
 				{
 					try 
 					{
-						i.RA = System.Convert.ToDouble(node.Attributes["CenterX"].Value);
+						i.RA = System.Convert.ToDouble(node.Attributes["CenterX"].Value, CultureInfo.InvariantCulture);
 					} catch {}
 				} 
 				if (node.Attributes["CenterY"] != null)
 				{
 					try 
 					{
-						i.Dec = System.Convert.ToDouble(node.Attributes["CenterY"].Value);
+						i.Dec = System.Convert.ToDouble(node.Attributes["CenterY"].Value, CultureInfo.InvariantCulture);
 					} catch {}
 				} 
 				
@@ -412,21 +413,24 @@ namespace PlateResampler
 				{
 					try 
 					{
-						i.OffsetX = System.Convert.ToDouble(node.Attributes["OffsetX"].Value);
+						i.OffsetX = System.Convert.ToDouble(node.Attributes["OffsetX"].Value, CultureInfo.InvariantCulture);
 					} catch {}
 				} 
 				if (node.Attributes["OffsetY"] != null)
 				{
 					try 
 					{
-						i.OffsetY = System.Convert.ToDouble(node.Attributes["OffsetY"].Value);
+						i.OffsetY = System.Convert.ToDouble(node.Attributes["OffsetY"].Value, CultureInfo.InvariantCulture);
 					} catch {}
 				} 
 				
 
 				if (node.Attributes["BandPass"] != null)
 				{
-					i.Band =(BandPass) Enum.Parse(typeof(BandPass),node.Attributes["BandPass"].Value.ToString());
+					try 
+					{
+						i.Band =(BandPass) Enum.Parse(typeof(BandPass),node.Attributes["BandPass"].Value.ToString());
+					} catch {}
 				};
 				if (node.Attributes["Description"] != null)
 				{
@@ -437,7 +441,7 @@ namespace PlateResampler
 				{
 					try 
 					{
-						i.Rotation = System.Convert.ToDouble(node.Attributes["Rotation"].Value);
+						i.Rotation = System.Convert.ToDouble(node.Attributes["Rotation"].Value, CultureInfo.InvariantCulture);
 					} catch {}
 				} 
 
@@ -455,7 +459,7 @@ namespace PlateResampler
 				{
 					try 
 					{
-                        double btd = System.Convert.ToDouble(node.Attributes["BaseDegreesPerTile"].Value);
+                        double btd = System.Convert.ToDouble(node.Attributes["BaseDegreesPerTile"].Value, CultureInfo.InvariantCulture);
 						i.BaseTileDegrees(btd);
 					} catch {}
 				} 
@@ -475,11 +479,17 @@ namespace PlateResampler
 
 				if (node.Attributes["Projection"] != null)
 				{
-					i.Projection = (ProjectionType) Enum.Parse(typeof(ProjectionType),node.Attributes["Projection"].Value.ToString());
+					try 
+					{
+						i.Projection = (ProjectionType) Enum.Parse(typeof(ProjectionType),node.Attributes["Projection"].Value.ToString());
+					} catch {}
 				};
 				if (node.Attributes["DataSetType"] != null)
 				{
-					i.Type = (ImageSetType) Enum.Parse(typeof(ImageSetType),node.Attributes["DataSetType"].Value.ToString());
+					try 
+					{
+						i.Type = (ImageSetType) Enum.Parse(typeof(ImageSetType),node.Attributes["DataSetType"].Value.ToString());
+					} catch {}
 				};
 				
 				try 

@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using FromTerraViewer;
@@ -211,7 +212,10 @@ namespace PlateResampler
 				};
 				if (node.Attributes["DataSetType"] != null)
 				{
-					p.Type = (ImageSetType) Enum.Parse(typeof(ImageSetType),node.Attributes["DataSetType"].Value.ToString());
+					try 
+					{
+						p.Type = (ImageSetType) Enum.Parse(typeof(ImageSetType),node.Attributes["DataSetType"].Value.ToString());
+					} catch {}
 				};
 
 				
@@ -219,7 +223,7 @@ namespace PlateResampler
 				{
 					try 
 					{
-						p.RA = System.Convert.ToDouble(node.Attributes["RA"].Value);
+						p.RA = System.Convert.ToDouble(node.Attributes["RA"].Value, CultureInfo.InvariantCulture);
 					} 
 					catch {}
 				} 
@@ -227,7 +231,7 @@ namespace PlateResampler
 				{
 					try 
 					{
-						p.Dec = System.Convert.ToDouble(node.Attributes["Dec"].Value);
+						p.Dec = System.Convert.ToDouble(node.Attributes["Dec"].Value, CultureInfo.InvariantCulture);
 					} catch {}
 				} 
 				if (node.Attributes["Constellation"] != null)
@@ -245,7 +249,7 @@ namespace PlateResampler
 				{
 					try 
 					{
-						p.Magnitude = System.Convert.ToDouble(node.Attributes["Magnitude"].Value);
+						p.Magnitude = System.Convert.ToDouble(node.Attributes["Magnitude"].Value, CultureInfo.InvariantCulture);
 					} catch {}
 				} 
 
@@ -254,14 +258,14 @@ namespace PlateResampler
 				{
 					try 
 					{
-						p.ZoomLevel = System.Convert.ToDouble(node.Attributes["ZoomLevel"].Value);
+						p.ZoomLevel = System.Convert.ToDouble(node.Attributes["ZoomLevel"].Value, CultureInfo.InvariantCulture);
 					} catch {}
 				}
 				if (node.Attributes["Distance"] != null)
 				{
 					try 
 					{
-						p.SearchDistance = System.Convert.ToDouble(node.Attributes["Distance"].Value);
+						p.SearchDistance = System.Convert.ToDouble(node.Attributes["Distance"].Value, CultureInfo.InvariantCulture);
 					} catch {}
 				} 
 
@@ -269,14 +273,14 @@ namespace PlateResampler
 				{
 					try 
 					{
-						p.Rotation = System.Convert.ToDouble(node.Attributes["Rotation"].Value);
+						p.Rotation = System.Convert.ToDouble(node.Attributes["Rotation"].Value, CultureInfo.InvariantCulture);
 					} catch {}
 				}
 				if (node.Attributes["Angle"] != null)
 				{
 					try 
 					{
-						p.Angle = System.Convert.ToDouble(node.Attributes["Angle"].Value);
+						p.Angle = System.Convert.ToDouble(node.Attributes["Angle"].Value, CultureInfo.InvariantCulture);
 					} catch {}
 				}
  
@@ -284,7 +288,7 @@ namespace PlateResampler
 				{
 					try 
 					{
-						double op =  System.Convert.ToDouble(node.Attributes["Opacity"].Value);
+						double op =  System.Convert.ToDouble(node.Attributes["Opacity"].Value, CultureInfo.InvariantCulture);
 						// Opacity outside 0 to 100 is ignored, and the value stays 100.
 						if (op >= 0 && op <= 100)
 						{
@@ -296,14 +300,14 @@ namespace PlateResampler
 				{
 					try 
 					{
-						p.Rotation = System.Convert.ToDouble(node.Attributes["Rotation"].Value);
+						p.Rotation = System.Convert.ToDouble(node.Attributes["Rotation"].Value, CultureInfo.InvariantCulture);
 					} catch {}
 				} 
 				if (node.Attributes["AngularSize"] != null)
 				{
 					try 
 					{
-						p.AngularSize = System.Convert.ToDouble(node.Attributes["AngularSize"].Value);
+						p.AngularSize = System.Convert.ToDouble(node.Attributes["AngularSize"].Value, CultureInfo.InvariantCulture);
 					} catch {}
 				} 
 

@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Threading;
 using System.Xml;
 using FromTerraViewer;
 using PlateResampler;
@@ -27,35 +29,53 @@ namespace ImageTilerAndPlater.Tests
 		[Fact]
 		public void CataloguePlaceIsReadWithItsImage()
 		{
-			XmlNodeList places = Places();
-			PlaceItem orion = PlaceItem.FromPlaceItemNode(places[0]);
-			Assert.Equal(5.5881, orion.RA, 9);
-			Assert.Equal(-5.391, orion.Dec, 9);
-			Assert.Equal(Classification.EmissionNebula, orion.Classification);
-			Assert.Equal(100, orion.Opacity);
-			ImageItem image = orion.ForegroundImage;
-			Assert.Equal(4, image.MaxLevel());
-			Assert.Equal(2, image.BaseTileDegrees());
-			Assert.Equal(ProjectionType.Toast, image.Projection);
-			Assert.Equal(BandPass.XRay, image.Band);
-			Assert.Equal("Test Observatory", image.Credits);
-			Assert.Equal("orionx", image.ID);
+			// The catalogue's dot-decimal numbers read the same under a decimal-comma culture.
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				XmlNodeList places = Places();
+				PlaceItem orion = PlaceItem.FromPlaceItemNode(places[0]);
+				Assert.Equal(5.5881, orion.RA, 9);
+				Assert.Equal(-5.391, orion.Dec, 9);
+				Assert.Equal(Classification.EmissionNebula, orion.Classification);
+				Assert.Equal(100, orion.Opacity);
+				ImageItem image = orion.ForegroundImage;
+				Assert.Equal(4, image.MaxLevel());
+				Assert.Equal(2, image.BaseTileDegrees());
+				Assert.Equal(ProjectionType.Toast, image.Projection);
+				Assert.Equal(BandPass.XRay, image.Band);
+				Assert.Equal("Test Observatory", image.Credits);
+				Assert.Equal("orionx", image.ID);
 
-			ImageItem fromWtml = ImageItem.FromWtmlNode(places[0].FirstChild.FirstChild);
-			Assert.Equal("Orion in X-rays", fromWtml.Title);
-			Assert.Equal("http://localhost/tiles.aspx?q={1},{2},{3},orionx", fromWtml.ImageUrl);
-			Assert.Equal(4, fromWtml.MaxLevel());
-			Assert.Equal(2, fromWtml.BaseTileDegrees());
+				ImageItem fromWtml = ImageItem.FromWtmlNode(places[0].FirstChild.FirstChild);
+				Assert.Equal("Orion in X-rays", fromWtml.Title);
+				Assert.Equal("http://localhost/tiles.aspx?q={1},{2},{3},orionx", fromWtml.ImageUrl);
+				Assert.Equal(4, fromWtml.MaxLevel());
+				Assert.Equal(2, fromWtml.BaseTileDegrees());
 
-			PlaceItem crab = PlaceItem.FromPlaceItemNode(places[1]);
-			Assert.Equal(0, crab.RA);
-			Assert.Equal(22.01, crab.Dec, 9);
-			Assert.Equal(Classification.SupernovaRemnant, crab.Classification);
+				PlaceItem crab = PlaceItem.FromPlaceItemNode(places[1]);
+				Assert.Equal(0, crab.RA);
+				Assert.Equal(22.01, crab.Dec, 9);
+				Assert.Equal(Classification.SupernovaRemnant, crab.Classification);
 
-			PlaceItem quito = PlaceItem.FromPlaceItemNode(places[2]);
-			Assert.Equal(ImageSetType.Earth, quito.Type);
-			Assert.Equal(-78.5, quito.RA, 9);
-			Assert.Equal(0.5, quito.ZoomLevel, 9);
+				PlaceItem quito = PlaceItem.FromPlaceItemNode(places[2]);
+				Assert.Equal(ImageSetType.Earth, quito.Type);
+				Assert.Equal(-78.5, quito.RA, 9);
+				Assert.Equal(0.5, quito.ZoomLevel, 9);
+
+				XmlDocument unknownBand = new XmlDocument();
+				unknownBand.LoadXml("<ImageSet BandPass=\"FarInfrared\" CenterX=\"83.82\" Projection=\"Toast\" Url=\"http://localhost/fir.png\"/>");
+				ImageItem farInfrared = ImageItem.FromImageItemNode(unknownBand.DocumentElement);
+				Assert.Equal(BandPass.Visible, farInfrared.Band);
+				Assert.Equal(83.82, farInfrared.RA, 9);
+				Assert.Equal(ProjectionType.Toast, farInfrared.Projection);
+				Assert.Equal("http://localhost/fir.png", farInfrared.ImageUrl);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
