@@ -8,39 +8,40 @@ namespace DUtilities
 	public class BitmapConvertor
 	{
 		private string oldFileName;
-		private int Hold;
-		private int Wold;
+		private int oldHeight;
+		private int oldWidth;
 		
-		Color[] temp;
+		Color[] oldPixels;
 		
 		public BitmapConvertor(int W, int H)
 		{	
-			Hold = H;
-			Wold = W;
-			temp = new Color[Wold*Hold];
+			oldHeight = H;
+			oldWidth = W;
+			oldPixels = new Color[oldWidth*oldHeight];
 		}
 		
 		public Color getOldPixel(int w, int h)
 		{
-			return this.temp[w+Wold*h];
+			return this.oldPixels[w+oldWidth*h];
 		}
 
 		public void setOldPixel(int w, int h, Color c)
 		{
-			temp[w+Wold*h] = c; 
+			oldPixels[w+oldWidth*h] = c; 
 		}
 		
 		/// <summary>
-		/// Reads only the first Wold by Hold pixels. A file smaller than that makes GetPixel throw.
+		/// Reads only the first oldWidth by oldHeight pixels. A file smaller than that makes GetPixel
+		/// throw.
 		/// </summary>
 		public void load(string bitmapFileName)
 		{
 			this.oldFileName = bitmapFileName;
 			using (Bitmap inBitmap = new Bitmap(bitmapFileName))
 			{
-				for(int h = 0; h < this.Hold; h++)
+				for(int h = 0; h < this.oldHeight; h++)
 				{
-					for(int w = 0; w <this.Wold; w++)
+					for(int w = 0; w <this.oldWidth; w++)
 					{
 						this.setOldPixel(w,h,inBitmap.GetPixel(w,h));
 					}  
@@ -50,14 +51,11 @@ namespace DUtilities
 
 		public void save(string newFileName)
 		{
-			int realHeight = Hold;
-			int realWidth = Wold;
-			
-			using (Bitmap outBitmap = new Bitmap(realWidth, realHeight))
+			using (Bitmap outBitmap = new Bitmap(this.oldWidth, this.oldHeight))
 			{
-				for(int h = 0; h < realHeight; h++)
+				for(int h = 0; h < this.oldHeight; h++)
 				{
-					for(int w = 0; w < realWidth; w++)
+					for(int w = 0; w < this.oldWidth; w++)
 					{
 						outBitmap.SetPixel(w,h,this.getOldPixel(w,h));
 					}
