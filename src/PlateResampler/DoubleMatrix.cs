@@ -52,8 +52,6 @@ namespace PlateResampler
 
 		public DoublePoint Transform(DoublePoint point)
 		{
-			DoublePoint result = new DoublePoint();
-
 			point.X -= xCenter;
 			// Image rows count downward, so the y offset is negated.
 			point.Y = -(point.Y - yCenter);
@@ -69,8 +67,6 @@ namespace PlateResampler
 
 		public DoublePoint InvTransform(DoublePoint point)
 		{
-			DoublePoint result = new DoublePoint();
-
 			point.X -= centerRA;
 			// This reverses the cos(dec) scaling applied in Transform.
 			point.X *= Math.Cos(point.Y/180*Math.PI);

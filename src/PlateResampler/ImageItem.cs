@@ -216,9 +216,7 @@ namespace PlateResampler
 		/// </summary>
 		public int SidePowerOfTwoContainingSquare()
         {
-            int result;
-            result = (int) Math.Pow(2, MaxLevel()) * 256;
-            return result;
+            return (int) Math.Pow(2, MaxLevel()) * 256;
         }
 
 		/// <summary>
@@ -338,19 +336,10 @@ namespace PlateResampler
 		private double GetImageRotation(double CD1_1, double CD1_2, double CD2_1, double CD2_2)
 		{
 			double s;
-			double a1;
-			double a2;
-			double a3;
-			double a4;
 			// The determinant sign takes out the flip of a mirrored image before the angle is
-			// measured. Only a4, the two-argument angle from the second column, is returned, in
-			// radians.
+			// measured. The two-argument angle from the second column is returned, in radians.
 			s = Math.Sign(CD1_1*CD2_2-CD1_2*CD2_1);
-			a1 = Math.Atan(s*CD2_1/CD1_1);
-			a2 = Math.Atan(s*-CD1_2/CD2_2);
-			a3 = Math.Atan2(s*CD2_1, CD1_1);
-			a4 = Math.Atan2(s*-CD1_2, CD2_2);
-			return a4;
+			return Math.Atan2(s*-CD1_2, CD2_2);
 		}
 
 		/// <summary>
@@ -381,13 +370,11 @@ namespace PlateResampler
 		public static ImageItem FromImageItemNode(XmlNode node)
 		{
 			ImageItem i = new ImageItem();
-            string name;
 			try
 			{
 				if (node.Attributes["Name"] != null)
 				{
-					name = node.Attributes["Name"].Value;
-                    i.Title = name;
+                    i.Title = node.Attributes["Name"].Value;
 				} ;
 				if (node.Attributes["Credits"] != null)
 				{
