@@ -244,7 +244,7 @@ namespace PlateResampler
 				if (SizeY > 0)
 				{
                     int size = SidePowerOfTwoContainingSquare();
-					double deg = (1.0 * size * ImageHeightDegrees)/SizeY;
+					double deg = (size * ImageHeightDegrees)/SizeY;
 					return deg;
 				}
 				return 0;
@@ -287,7 +287,7 @@ namespace PlateResampler
 			}
 			else
 			{
-				maxLevel = Math.Max(0, (int)Math.Ceiling(Math.Log(1.0 * k) / Math.Log(2.0) - 8));
+				maxLevel = Math.Max(0, (int)Math.Ceiling(Math.Log(k) / Math.Log(2.0) - 8));
 			}
 
         }
@@ -416,7 +416,7 @@ namespace PlateResampler
 				{
 					try 
 					{
-						i.Band =(BandPass) Enum.Parse(typeof(BandPass),node.Attributes["BandPass"].Value.ToString());
+						i.Band =(BandPass) Enum.Parse(typeof(BandPass),node.Attributes["BandPass"].Value);
 					} catch {}
 				};
 				if (node.Attributes["Description"] != null)
@@ -468,14 +468,14 @@ namespace PlateResampler
 				{
 					try 
 					{
-						i.Projection = (ProjectionType) Enum.Parse(typeof(ProjectionType),node.Attributes["Projection"].Value.ToString());
+						i.Projection = (ProjectionType) Enum.Parse(typeof(ProjectionType),node.Attributes["Projection"].Value);
 					} catch {}
 				};
 				if (node.Attributes["DataSetType"] != null)
 				{
 					try 
 					{
-						i.Type = (ImageSetType) Enum.Parse(typeof(ImageSetType),node.Attributes["DataSetType"].Value.ToString());
+						i.Type = (ImageSetType) Enum.Parse(typeof(ImageSetType),node.Attributes["DataSetType"].Value);
 					} catch {}
 				};
 				

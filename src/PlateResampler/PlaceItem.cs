@@ -11,7 +11,7 @@ namespace PlateResampler
 	/// Catalogue place that may carry a foreground image. Its names are kept as short names without
 	/// duplicates.
 	/// </summary>
-	public class PlaceItem : object, ICloneable
+	public class PlaceItem : ICloneable
 	{
 		public double RA;
 		public double Dec;
@@ -214,7 +214,7 @@ namespace PlateResampler
 				{
 					try 
 					{
-						p.Type = (ImageSetType) Enum.Parse(typeof(ImageSetType),node.Attributes["DataSetType"].Value.ToString());
+						p.Type = (ImageSetType) Enum.Parse(typeof(ImageSetType),node.Attributes["DataSetType"].Value);
 					} catch {}
 				};
 
